@@ -61,8 +61,8 @@ public class LoadChart : MonoBehaviour
     {
         speed = 60;
         string path = ListDirectory.path;
-        // A backslash separator is appended, so later file names are joined with it.
-        base_dir = Path.GetDirectoryName(path) + "\\";
+        // The platform's separator is appended, so later file names are joined with it.
+        base_dir = Path.GetDirectoryName(path) + Path.DirectorySeparatorChar;
         Debug.Log(base_dir);
         // Lines are read in Awake so the data exists before Start calls RenderChart.
         chartdata = System.IO.File.ReadAllLines(path);
