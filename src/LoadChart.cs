@@ -164,7 +164,7 @@ public class LoadChart : MonoBehaviour
 
                     string[] xpos_array = words[4].Split('/');
                     string[] xpos2_array = null;
-                    if (words[0].Equals("G") && words.Length >= 11)
+                    if (words[0].Equals("G") && words.Length >= 13)
                         xpos2_array = words[12].Split('/');
                     
                     
@@ -176,7 +176,7 @@ public class LoadChart : MonoBehaviour
                         Note newNote = note.Clone();
                         newNote.X_pos = Convert.ToInt32(xpos_array[i]);
                     
-                        if (words[0].Equals("G") && words.Length >= 11)
+                        if (words[0].Equals("G") && words.Length >= 13)
                             newNote.X_pos2 = Convert.ToInt32(xpos2_array[i]);
                     
                         Notes.Add(newNote);
