@@ -6,6 +6,7 @@ using UnityEngine.Networking;
 using UnityEngine.Video;
 using TMPro;
 using System.IO;
+using System.Globalization;
 
 /// <summary>
 /// Parses the chart held in ListDirectory.path, spawns note objects, sizes the judgement bar,
@@ -51,9 +52,9 @@ public class LoadChart : MonoBehaviour
     {
         string[] substr = str.Split('/');
         if (substr.Length == 1)
-            return Convert.ToDouble(substr[0]);
+            return Convert.ToDouble(substr[0], CultureInfo.InvariantCulture);
         else
-            return Convert.ToDouble(substr[0]) / Convert.ToDouble(substr[1]);
+            return Convert.ToDouble(substr[0], CultureInfo.InvariantCulture) / Convert.ToDouble(substr[1], CultureInfo.InvariantCulture);
     }
     
    
@@ -106,12 +107,12 @@ public class LoadChart : MonoBehaviour
                 }
                 if (words[0].Equals("BPM_INIT"))
                 {
-                    tempo = Convert.ToDouble(words[1]);
+                    tempo = Convert.ToDouble(words[1], CultureInfo.InvariantCulture);
                     bps = 60 / tempo;
                 }
                 if (words[0].Equals("OFFSET"))
                 {
-                    offset = Convert.ToDouble(words[1]);
+                    offset = Convert.ToDouble(words[1], CultureInfo.InvariantCulture);
                 }
                 if (words[0].Equals("N") || words[0].Equals("T") || words[0].Equals("TR") || words[0].Equals("G"))
                 {
@@ -129,7 +130,7 @@ public class LoadChart : MonoBehaviour
                     // A plain value is taken as seconds; a fraction is in beats at the current
                     // tempo, e.g. "1/2" at 120 BPM is 0.5 * 60 / 120 = 0.25 s.
                     if (words[2].IndexOf('/') == -1)
-                        timing = Convert.ToDouble(words[2]);
+                        timing = Convert.ToDouble(words[2], CultureInfo.InvariantCulture);
                     else
                         timing = ParseDoubleFromString(words[2]) * 60d / tempo;
 
@@ -151,7 +152,7 @@ public class LoadChart : MonoBehaviour
                         if (words.Length >= 11)
                         {
                             if (words[10].IndexOf('/') == -1)
-                                timing2 = Convert.ToDouble(words[10]);
+                                timing2 = Convert.ToDouble(words[10], CultureInfo.InvariantCulture);
                             else
                                 timing2 = ParseDoubleFromString(words[10]) * 60d / tempo;
 
@@ -190,9 +191,9 @@ public class LoadChart : MonoBehaviour
                 if (words[0].Equals("B"))
                 {
                     if (words[1].Equals("B"))
-                        tempo = Convert.ToDouble(words[2]);
+                        tempo = Convert.ToDouble(words[2], CultureInfo.InvariantCulture);
                     if (words[1].Equals("TD"))
-                        tempo = 60 / Convert.ToDouble(words[2]);
+                        tempo = 60 / Convert.ToDouble(words[2], CultureInfo.InvariantCulture);
                     bps += 60 / tempo;
                     // After adding one beat, t is the start of that beat, so the next TD value
                     // counts from this bar line.
@@ -437,8 +438,8 @@ public class LoadChart : MonoBehaviour
             
         }
         
-        // With no notes totalexscore is 0 and the result of the division is cast to int.
-        score = (int)(exscore / totalexscore * 1000000);
+        // With no notes totalexscore is 0 and the score stays 0.
+        score = totalexscore > 0 ? (int)(exscore / totalexscore * 1000000) : 0;
 
         GameObject.Find("combo").GetComponent<TextMeshProUGUI>().text = combo.ToString();
         GameObject.Find("score").GetComponent<TextMeshProUGUI>().text = score.ToString();

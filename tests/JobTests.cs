@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using TMPro;
@@ -13,6 +14,7 @@ public class JobTests : IDisposable
 {
     readonly string dir = Directory.CreateTempSubdirectory().FullName;
     readonly StringWriter output = new StringWriter();
+    readonly CultureInfo culture = CultureInfo.CurrentCulture;
 
     public JobTests()
     {
@@ -62,6 +64,8 @@ public class JobTests : IDisposable
     [Fact]
     public void J2_ChartIsParsedPlacedAndCounted()
     {
+        // A locale with a decimal comma reads the chart's dotted values the same way.
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
         LoadChart chart = Play(
             "BPM_INIT 120",
             "OFFSET 0.5",
@@ -72,6 +76,7 @@ public class JobTests : IDisposable
             "TR TD 1/2 X 20 H R W 6 T2 5",
             "G T 4 X 5 H L W 3 T2D 1",
             "G T 5 X 5 H R W 3 T2D 1 X2 15");
+        CultureInfo.CurrentCulture = culture;
 
         Assert.Equal("Note:1-0@5>0L Note:1.25-0@2>0R Note:1.25-0@8>0R Tenuto:2-3@10>0L Trill:3-5@20>0R Glissando:4-5@5>0L Glissando:5-6@5>15R",
             string.Join(" ", chart.Notes.Select(n => $"{n.Type}:{n.Timing}-{n.Timing2}@{n.X_pos}>{n.X_pos2}{(n.Hand ? "R" : "L")}")));
