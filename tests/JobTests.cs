@@ -14,7 +14,6 @@ public class JobTests : IDisposable
 {
     readonly string dir = Directory.CreateTempSubdirectory().FullName;
     readonly StringWriter output = new StringWriter();
-    readonly CultureInfo culture = CultureInfo.CurrentCulture;
 
     public JobTests()
     {
@@ -65,6 +64,7 @@ public class JobTests : IDisposable
     public void J2_ChartIsParsedPlacedAndCounted()
     {
         // A locale with a decimal comma reads the chart's dotted values the same way.
+        CultureInfo culture = CultureInfo.CurrentCulture;
         CultureInfo.CurrentCulture = new CultureInfo("de-DE");
         LoadChart chart = Play(
             "BPM_INIT 120",
