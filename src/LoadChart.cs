@@ -77,9 +77,8 @@ public class LoadChart : MonoBehaviour
         // zero offset.
         mode = "SILENT";
         double t = 0;
-        // Despite the name this holds the time in seconds of the next beat boundary, advanced by
-        // one beat length at a time.
-        double bps = 0;
+        // Time in seconds of the next beat boundary, advanced by one beat length at a time.
+        double next_beat = 0;
 
         offset = 0;
         double tempo = 150;
@@ -108,7 +107,7 @@ public class LoadChart : MonoBehaviour
                 if (words[0].Equals("BPM_INIT"))
                 {
                     tempo = Convert.ToDouble(words[1], CultureInfo.InvariantCulture);
-                    bps = 60 / tempo;
+                    next_beat = 60 / tempo;
                 }
                 if (words[0].Equals("OFFSET"))
                 {
@@ -194,16 +193,16 @@ public class LoadChart : MonoBehaviour
                         tempo = Convert.ToDouble(words[2], CultureInfo.InvariantCulture);
                     if (words[1].Equals("TD"))
                         tempo = 60 / Convert.ToDouble(words[2], CultureInfo.InvariantCulture);
-                    bps += 60 / tempo;
+                    next_beat += 60 / tempo;
                     // After adding one beat, t is the start of that beat, so the next TD value
                     // counts from this bar line.
-                    t = bps - 60 / tempo;
+                    t = next_beat - 60 / tempo;
                 }
                 // Moves the beat boundary past t with a small tolerance so rounding does not leave
                 // it equal to t.
-                while (t > bps - 0.0001)
+                while (t > next_beat - 0.0001)
                 {
-                    bps += 60 / tempo;
+                    next_beat += 60 / tempo;
                 }
             }
         }
