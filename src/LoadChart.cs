@@ -66,7 +66,7 @@ public class LoadChart : MonoBehaviour
         base_dir = Path.GetDirectoryName(path) + Path.DirectorySeparatorChar;
         Debug.Log(base_dir);
         // Lines are read in Awake so the data exists before Start calls RenderChart.
-        chartdata = System.IO.File.ReadAllLines(path);
+        chartdata = File.ReadAllLines(path);
         
     }
 
@@ -216,7 +216,7 @@ public class LoadChart : MonoBehaviour
             float screen_width = Screen.width / (float) Screen.height * screen_size;
 
             // x = (x position - 15) * screen_width / 14
-            float x = ( (float) (note.X_pos + note.Width / 2f) - 15 ) * screen_width / 14;
+            float x = (note.X_pos + note.Width / 2f - 15) * screen_width / 14;
             
             // Seconds become world units at speed units per second, shifted down by half the
             // screen so time 0 starts at the bottom edge.
@@ -275,11 +275,11 @@ public class LoadChart : MonoBehaviour
                 // line vertical length: note.start to note.end
                 // anydir margin = 0.05 * note.width * screen size / 14
 
-                float g_x = ( (float) (note.X_pos + 0.05f * note.Width) - 15) * screen_width / 14;
-                float g_x_2 = ( (float) (note.X_pos + 0.95f * note.Width) - 15) * screen_width / 14;
+                float g_x = (note.X_pos + 0.05f * note.Width - 15) * screen_width / 14;
+                float g_x_2 = (note.X_pos + 0.95f * note.Width - 15) * screen_width / 14;
 
                 float g_x2 = (note.X_pos2 - 15f + 0.05f * note.Width) * screen_width / 14;
-                float g_x2_2 = ( (float) (note.X_pos2 + 0.95f * note.Width) - 15) * screen_width / 14;
+                float g_x2_2 = (note.X_pos2 + 0.95f * note.Width - 15) * screen_width / 14;
                 
                 if (!note.Hand) {
                     obj_body = Instantiate(Object_Glissando_L, note_position, Quaternion.identity);
@@ -367,7 +367,7 @@ public class LoadChart : MonoBehaviour
         Object_Judge_Bar.GetComponent<SpriteRenderer>().enabled = true;
 
         // Aligns this object with the bar's centre so notes count as hit when they cross it.
-        transform.position += new Vector3(0, (float)-size[1] * judge_scale / 2);
+        transform.position += new Vector3(0, -size[1] * judge_scale / 2);
 
         if (mode.Equals("MUSIC")) {
             GameObject.Find("generic_background").GetComponent<SpriteRenderer>().enabled = true;
