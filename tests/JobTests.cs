@@ -39,7 +39,7 @@ public class JobTests : IDisposable
     static string Text(string name) => GameObject.Find(name).GetComponent<TextMeshProUGUI>().text;
 
     [Fact]
-    public void J1_TypedChartOpensPlayerAndEmptyLineQuits()
+    public void TypedChartOpensPlayerAndEmptyLineQuits()
     {
         string chart = Path.Combine(dir, "song.nv");
         File.WriteAllText(chart, "BPM_INIT 120");
@@ -61,7 +61,7 @@ public class JobTests : IDisposable
     }
 
     [Fact]
-    public void J2_ChartIsParsedPlacedAndCounted()
+    public void ChartIsParsedPlacedAndCounted()
     {
         // A locale with a decimal comma reads the chart's dotted values the same way.
         CultureInfo culture = CultureInfo.CurrentCulture;
@@ -109,7 +109,7 @@ public class JobTests : IDisposable
     }
 
     [Fact]
-    public void J3_MusicAndMovieBesideTheChartArePlayed()
+    public void MusicAndMovieBesideTheChartArePlayed()
     {
         File.WriteAllText(Path.Combine(dir, "song.ogg"), "OggS");
         Play("MUSIC song.ogg", "N T 1 X 5 H L W 3");
@@ -126,7 +126,7 @@ public class JobTests : IDisposable
     }
 
     [Fact]
-    public void J4_ComboAndScoreCountNotesPastTheBar()
+    public void ComboAndScoreCountNotesPastTheBar()
     {
         Play("N T 1 X 5 H L W 3",
             "T T 1 X 10 H R W 3 T2D 1",
@@ -148,7 +148,7 @@ public class JobTests : IDisposable
     }
 
     [Fact]
-    public void J5_EscapeGoesBackToTheMenu()
+    public void EscapeGoesBackToTheMenu()
     {
         Play("N T 1 X 5 H L W 3");
         Input.Press(KeyCode.Escape);
